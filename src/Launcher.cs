@@ -134,7 +134,18 @@ public class Launcher : MonoBehaviour
             }
         }
         SDKManager.Inst.SendMsg("gameStepInfo", (-1995).ToString());
+        if (UseOBB)
+        {
+            InitGoogleOBBResources(ShowLoading);
+        }
+        else
+        {
+            ShowLoading();
+        }
+    }
 
+    void ShowLoading()
+    {
         win = Resources.Load("Launcher/Loading") as GameObject;
         win = Instantiate(win) as GameObject;
         win.name = "LauncherLoading";
