@@ -183,7 +183,7 @@ public class Launcher : MonoBehaviour
             splash2.gameObject.SetActive(false);
 
             // Sequence: image 1 fades in over 0.5s, holds 2s, fades out; then image 2 does the
-            // same; then a 1s pause before loading. That is about 6s in total, plus frame
+            // same; then a 1s pause before loading. That is about 7s in total, plus frame
             // overshoot.
             StartCoroutine(_fade(_img, 1f, 0.5f, () =>
             {
